@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using MonoMod.RuntimeDetour;
 using Menu;
@@ -150,9 +151,10 @@ namespace LineageVisualizer
             sLeaser.sprites[TotalSprites - 1].y = sLeaser.sprites[stage].y + 1;
 
             // With showAll the alphas keep the value of 1 set at creation, and no fading is done.
+            // Otherwise the nearest conscious player decides the fade.
             if (!Options.showAll.Value)
             {
-                foreach (Player plr in room.PlayersInRoom)
+                foreach (Player plr in room.PlayersInRoom.OrderBy(p => Vector2.Distance(p.mainBodyChunk.pos, pos)))
                 {
                     // Unconscious players neither reveal nor hide the entries.
                     if (!plr.Consious)
@@ -198,6 +200,8 @@ namespace LineageVisualizer
                         foreach (FLabel label in labels)
                             label.alpha = Mathf.Clamp01(label.alpha - 0.05f);
                     }
+
+                    break;
                 }
             }
 

@@ -143,7 +143,7 @@ public class LineageVisualizerTests
     public void RevealFollowsPlayersKeyAndShowAll()
     {
         AddLineage(0, new[] { -1 }, 1, 10, 5, 2, 10, 5, 3, 10, 5);
-        LineageSprite ln = Enter(1, player);
+        LineageSprite ln = Enter(1, new Player(), player);
         Frames(20, 200, 100);
         AssertAlphas(ln, 0.5);
         Frames(20, 320, 100);
@@ -154,6 +154,7 @@ public class LineageVisualizerTests
         Frames(10);
         Input.held = KeyCode.None;
         AssertAlphas(ln, 1);
+        ln.room.PlayersInRoom.RemoveAt(0);
         player.Consious = false;
         Frames(10);
         AssertAlphas(ln, 1);
