@@ -208,22 +208,22 @@ namespace LineageVisualizer
             base.DrawSprites(sLeaser, rCam, timeStacker, camPos);
         }
 
-        public override void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
+        public override void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer)
         {
             // Sprites go to the Bloom layer unless a container is given. The remove-then-add order
             // lets this also run when moving between containers.
-            newContatiner = newContatiner ?? rCam.ReturnFContainer("Bloom");
+            newContainer = newContainer ?? rCam.ReturnFContainer("Bloom");
 
             foreach (FSprite s in sLeaser.sprites)
             {
                 s.RemoveFromContainer();
-                newContatiner.AddChild(s);
+                newContainer.AddChild(s);
             }
 
             foreach (FLabel l in labels)
             {
                 l.RemoveFromContainer();
-                newContatiner.AddChild(l);
+                newContainer.AddChild(l);
             }
         }
 

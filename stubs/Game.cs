@@ -147,7 +147,7 @@ public abstract class CosmeticSprite
         }
     }
 
-    public abstract void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner);
+    public abstract void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer);
 
     public virtual void Destroy() => slatedForDeletetion = true;
 }
